@@ -35,6 +35,15 @@ namespace MatchEngineSample
             {
                 throw new System.Exception("Not registered!");
             }           
+            RunMatching();
+        }
+
+        /// <summary>
+        /// The matching run that follows the registration check: creates the table, matches its
+        /// records and prints the table, the pairs and the groups.
+        /// </summary>
+        public static void RunMatching()
+        {
             MatchSettings settings = new MatchSettings();            
             settings.DataPath = @"D:\API\Data";
             settings.TempPath = @"D:\API\Temp";            

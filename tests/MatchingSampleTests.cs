@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using MatchEngineSample;
 using Xunit;
 
@@ -36,6 +38,36 @@ namespace MatchEngineSample.Tests
                 Assert.Equal("Not registered!", error.Message);
             });
             Assert.Contains(string.Format("Key expiration date: {0}", DateTime.MinValue), output);
+        }
+
+        [Fact]
+        public void RunMatchingPairsAndGroupsJohnAndJoan()
+        {
+            // Scores print with the culture's decimal separator.
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            string output = Capture(MatchingSample.RunMatching);
+            Assert.Contains("|John                |Smith               |", output);
+            Assert.Contains("|Joan                |Smit                |", output);
+            Assert.Contains("|0         |0         |0         |1         |0.75      |", output);
+            Assert.Contains("|1         |0         |0         |0.75      |", output);
+            Assert.Contains("|1         |0         |1         |0.75      |", output);
+            string folder = Path.Combine(@"D:\API\Data", "TesMatchtEngine");
+            Assert.Equal(new[] { "FinalScoresGroups.tsv", "PairsScores.tsv" },
+                Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(name => name));
+        }
+
+        [Fact]
+        public void CreateOrClearFolderCreatesAMissingFolderAndEmptiesAFullOne()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            MatchingSample.CreateOrClearFolder(path);
+            Assert.True(Directory.Exists(path));
+            File.WriteAllText(Path.Combine(path, "file.txt"), "x");
+            Directory.CreateDirectory(Path.Combine(path, "sub"));
+            File.WriteAllText(Path.Combine(path, "sub", "file.txt"), "x");
+            MatchingSample.CreateOrClearFolder(path);
+            Assert.Empty(Directory.GetFileSystemEntries(path));
+            Directory.Delete(path);
         }
     }
 }
