@@ -92,7 +92,7 @@ namespace MatchEngineSample
             };            
             Console.WriteLine("Mathc Type: \t\t {1}{0}Fuzzy Level: \t\t {2}", Environment.NewLine, "Fuzzy", fuzzyMatchOnFirstName.Level);           
             fuzzyMatchOnFirstName.MapField("Source1", "FirstName");           
-            ((MatchCriteriaListCommon)matchCriteriaList).Add(fuzzyMatchOnFirstName);           
+            matchCriteriaList.Add(fuzzyMatchOnFirstName);           
             // Called after the criterion has been added, so that the list it marks already holds
             // the criterion.
             matchCriteriaList.MarkTheFirstFieldInEveryGroup();           

@@ -36,11 +36,7 @@ namespace DataMatching.Matching
         }
     }
 
-    public class MatchCriteriaListCommon : List<MatchCriteria>
-    {
-    }
-
-    public class MatchCriteriaList : MatchCriteriaListCommon
+    public class MatchCriteriaList : List<MatchCriteria>
     {
         public enum MaxAllowedCriteriaCountEnum
         {
