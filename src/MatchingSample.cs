@@ -115,12 +115,12 @@ namespace MatchEngineSample
             availableFields.Add(lastNameInfo);            
             multipleMatchManager.AvailableFields = new AvailableFields();
             multipleMatchManager.AvailableFields.TableList.Add(availableFields);           
-            MappedFieldsRow firstAvailableContainRow = new MappedFieldsRow();
-            firstAvailableContainRow["Source1"] = firstNameInfo;
-            multipleMatchManager.AvailableFields.MappedFieldsRowList.Add(firstAvailableContainRow);           
-            MappedFieldsRow secondAvailableContainRow = new MappedFieldsRow();
-            secondAvailableContainRow["Source1"] = lastNameInfo;
-            multipleMatchManager.AvailableFields.MappedFieldsRowList.Add(secondAvailableContainRow);            
+            MappedFieldsRow firstMappedFieldsRow = new MappedFieldsRow();
+            firstMappedFieldsRow["Source1"] = firstNameInfo;
+            multipleMatchManager.AvailableFields.MappedFieldsRowList.Add(firstMappedFieldsRow);           
+            MappedFieldsRow secondMappedFieldsRow = new MappedFieldsRow();
+            secondMappedFieldsRow["Source1"] = lastNameInfo;
+            multipleMatchManager.AvailableFields.MappedFieldsRowList.Add(secondMappedFieldsRow);            
             // Runs once every criterion and field mapping has been registered, because the indices
             // are worked out from what the manager holds at this point.
             multipleMatchManager.SetAbsoluteIndices();            
@@ -161,12 +161,12 @@ namespace MatchEngineSample
             }
             else
             {
-                DirectoryInfo tempDirectoryInfo = new DirectoryInfo(path);
-                foreach (FileInfo fileInfo in tempDirectoryInfo.GetFiles())
+                DirectoryInfo directoryInfo = new DirectoryInfo(path);
+                foreach (FileInfo fileInfo in directoryInfo.GetFiles())
                 {
                     fileInfo.Delete();
                 }
-                foreach (DirectoryInfo dirInfo in tempDirectoryInfo.GetDirectories())
+                foreach (DirectoryInfo dirInfo in directoryInfo.GetDirectories())
                 {
                     dirInfo.Delete(true);
                 }
