@@ -136,12 +136,10 @@ namespace MatchEngineSample
             Console.WriteLine();            
             matchManager.FindMatches();            
             // These result tables are read only after FindMatches has returned.
-            OnDriveTable groups = settings.FinalScoresGroupsTable;            
-            OnDriveTable pairs = settings.PairsScoresTable;            
             Console.WriteLine("Pairs Table:");            
-            PrintTable(pairs, 10);
+            PrintTable(settings.PairsScoresTable, 10);
             Console.WriteLine("Groups Table:");            
-            PrintTable(groups, 10);            
+            PrintTable(settings.FinalScoresGroupsTable, 10);            
             // Set before Dispose so that closing the table also removes its files from the project
             // folder.
             source1Table.ToDeleteFilesAfterClosing = true;
